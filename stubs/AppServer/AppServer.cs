@@ -16,7 +16,7 @@ namespace AppServer
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class AppServer : IKNmPasalWCF
     {
-        private static readonly SqliteConnection Db = AbrirBase();
+        private static readonly SqliteConnection Db = new SqliteConnection("Data Source=:memory:");
 
         private string usuario;
         private object empresa;
@@ -41,24 +41,21 @@ namespace AppServer
             return host;
         }
 
-        private static SqliteConnection AbrirBase()
+        static AppServer()
         {
-            SqliteConnection db = new SqliteConnection("Data Source=:memory:");
-            db.Open();
-            Ejecutar("create table salidas (usuario, empresa, programa)", new object[0], db);
-            return db;
+            Db.Open();
+            Ejecutar("create table salidas (usuario, empresa, programa)", new object[0]);
         }
 
         /// <summary>
         /// Runs sql with valores bound as @p1, @p2, ... and returns its rows, each an object[], or,
         /// for a statement with no result set, the number of rows it changed.
         /// </summary>
-        private static object[] Ejecutar(string sql, object[] valores, SqliteConnection db = null)
+        private static object[] Ejecutar(string sql, object[] valores)
         {
-            db = db ?? Db;
-            lock (db)
+            lock (Db)
             {
-                using (SqliteCommand cmd = new SqliteCommand(sql, db))
+                using (SqliteCommand cmd = new SqliteCommand(sql, Db))
                 {
                     for (int i = 0; i < valores.Length; i++)
                     {
