@@ -68,9 +68,9 @@ namespace KNmPasalBD
         #region Implementación de Midas.IAppServer
 
         /// <summary>
-        /// On a communication error or timeout this reconnects, logs in again and retries once. A
-        /// second failure inside the catch block escapes as the raw WCF exception, not as a
-        /// COMException.
+        /// On a communication error this reconnects, logs in again and retries once. A second
+        /// failure inside the catch block escapes as the raw WCF exception, not as a COMException.
+        /// On a timeout it reconnects and logs in again, but reports the failure without a retry.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -119,17 +119,9 @@ namespace KNmPasalBD
 
             catch (System.TimeoutException Ex)
             {
+                // The server may have applied the delta before the time-out, so it is not sent again.
                 InicializaServer();
-                RETURN = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (RETURN == null)
-                {
-                    return DBNull.Value;
-                }
-
-                else
-                {
-                    return RETURN;
-                }
+                throw new COMException(Ex.GetType().FullName + Message);
 
             }
             catch (Exception Ex)
@@ -730,8 +722,8 @@ namespace KNmPasalBD
 
         }
         /// <summary>
-        /// A dropped connection or timeout triggers one reconnect, a fresh login and a single retry
-        /// with the same input.
+        /// A dropped connection triggers one reconnect, a fresh login and a single retry with the
+        /// same input. A timeout triggers the reconnect and login, but is reported without a retry.
         /// </summary>
         public int EjecutarSQL(Object pDataIN, out Object pDataOUT, out string pStError)
         {
@@ -778,17 +770,9 @@ namespace KNmPasalBD
             catch (System.TimeoutException Ex)
             {
 
+                // The server may have run the statement before the time-out, so it is not sent again.
                 InicializaServer();
-                Object[] pEmpresa = ((object[])pDataIN);
-
-                int intResultado;
-
-                Object[] objTemp;
-
-                intResultado = com.EjecutarSQL(pEmpresa, out objTemp, out pStError);
-
-                pDataOUT = objTemp;
-                return intResultado;
+                throw new COMException(Ex.GetType().FullName + "  " + Message);
             }
 
             catch (Exception Ex)
@@ -801,13 +785,18 @@ namespace KNmPasalBD
 
         #region Implementación de Métodos Generales
         /// <summary>
-        /// This replaces the channel without closing the previous one. It also stores the arguments
-        /// so that InicializaServer can reconnect.
+        /// This aborts the previous channel and replaces it. It also stores the arguments so that
+        /// InicializaServer can reconnect.
         /// </summary>
         public void Set_Appserver(string valueA, string valueB)
         {
             g_valueA = valueA;
             g_valueB = valueB;
+
+            if (com != null)
+            {
+                ((System.ServiceModel.IClientChannel)com).Abort();
+            }
 
             com = new ServiceWrapper<IKNmPasalWCF>(valueA, valueB).Channel;
 

@@ -8,7 +8,8 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Client channel for the contract T at net.tcp://HOST:PORT/ followed by the contract's name,
-    /// over a sessionful NetTcpBinding without security. valueA is the host, valueB the port.
+    /// over a sessionful NetTcpBinding without security. valueA is the host, valueB the port. The
+    /// factory is released when the channel is closed or aborted.
     /// </summary>
     public class ServiceWrapper<T>
     {
@@ -20,6 +21,7 @@ namespace KactusDiscovery
                 new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
             ObjectArrayKnownType.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
+            ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
         }
     }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using Xunit;
@@ -52,6 +53,19 @@ namespace KNmPasalBD.Tests
             string error;
             Assert.Equal(0, pasal.EjecutarSQL(entrada, out datos, out error));
             return (object[])datos;
+        }
+
+        /// <summary>
+        /// Creates tabla with a trigger that makes each insert take longer than the channel's
+        /// time-out, which is cut to 100 ms: the server completes the insert after the client has
+        /// given up on it.
+        /// </summary>
+        private void Lento(string tabla)
+        {
+            Sql("create view if not exists serie as with recursive c(n) as (select 1 union all select n + 1 from c where n < 300) select n from c");
+            Sql("create table " + tabla + " (a)");
+            Sql("create trigger " + tabla + "_lento after insert on " + tabla + " begin select count(*) from serie a, serie b, serie c; end");
+            ((IContextChannel)typeof(KNmPasal).GetField("com", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(pasal)).OperationTimeout = TimeSpan.FromMilliseconds(100);
         }
 
         [Fact]
@@ -122,6 +136,9 @@ namespace KNmPasalBD.Tests
             string error;
             Assert.Equal(1, pasal.EjecutarSQL(new object[] { "selec 1" }, out datos, out error));
             Assert.Contains("syntax error", error);
+            Lento("sql_lento");
+            Assert.Throws<COMException>(() => pasal.EjecutarSQL(new object[] { "insert into sql_lento values (1)" }, out datos, out error));
+            Assert.Equal(new object[] { new object[] { 1L } }, Sql("select count(*) from sql_lento"));
         }
 
         [Fact]
@@ -156,6 +173,9 @@ namespace KNmPasalBD.Tests
             Assert.Equal(1, errores);
             Assert.Single((object[])resultado);
             Assert.Equal(new object[] { new object[] { 3L } }, Sql("select count(*) from cambios"));
+            Lento("cambios_lento");
+            Assert.Throws<COMException>(() => pasal.AS_ApplyUpdates("cambios_lento", new object[] { new object[] { "x" } }, 0, out errores, ref owner));
+            Assert.Equal(new object[] { new object[] { 1L } }, Sql("select count(*) from cambios_lento"));
         }
 
         [Fact]
@@ -183,6 +203,9 @@ namespace KNmPasalBD.Tests
         {
             Login();
             Reiniciar();
+            object datos;
+            string error;
+            Assert.Throws<COMException>(() => pasal.EjecutarSQL(new object[] { "select 5" }, out datos, out error));
             Assert.Equal(new object[] { new object[] { 5L } }, Sql("select 5"));
             Reiniciar();
             int recsOut;
