@@ -8,17 +8,17 @@ namespace KactusDiscovery
 {
     /// <summary>
     /// Client channel for the contract T at net.tcp://HOST:PORT/ followed by the contract's name,
-    /// over a sessionful NetTcpBinding without security. valueA is the host, valueB the port. The
-    /// factory is released when the channel is closed or aborted.
+    /// over a sessionful NetTcpBinding without security. The factory is released when the channel
+    /// is closed or aborted.
     /// </summary>
     public class ServiceWrapper<T>
     {
         public T Channel { get; private set; }
 
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string host, string port)
         {
             ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None),
-                new EndpointAddress("net.tcp://" + valueA + ":" + valueB + "/" + typeof(T).Name));
+                new EndpointAddress("net.tcp://" + host + ":" + port + "/" + typeof(T).Name));
             ObjectArrayKnownType.Apply(factory.Endpoint.Contract);
             Channel = factory.CreateChannel();
             ((ICommunicationObject)Channel).Closed += delegate { factory.Abort(); };
