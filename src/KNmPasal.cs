@@ -731,14 +731,14 @@ namespace KNmPasalBD
 
             try
             {
-                Object[] pEmpresa = ((object[])pDataIN);
+                Object[] pSQL = ((object[])pDataIN);
 
                 int intResultado;
 
                 Object[] objTemp;
 
 
-                intResultado = com.EjecutarSQL(pEmpresa, out objTemp, out pStError);
+                intResultado = com.EjecutarSQL(pSQL, out objTemp, out pStError);
 
                 pDataOUT = objTemp;
                 return intResultado;
@@ -755,13 +755,13 @@ namespace KNmPasalBD
 
                 InicializaServer();
 
-                Object[] pEmpresa = ((object[])pDataIN);
+                Object[] pSQL = ((object[])pDataIN);
 
                 int intResultado;
 
                 Object[] objTemp;
 
-                intResultado = com.EjecutarSQL(pEmpresa, out objTemp, out pStError);
+                intResultado = com.EjecutarSQL(pSQL, out objTemp, out pStError);
 
                 pDataOUT = objTemp;
                 return intResultado;
