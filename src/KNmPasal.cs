@@ -230,15 +230,10 @@ namespace KNmPasalBD
             }
 
 
-
-            object RETURN;
-
-
             try
             {
 
-                RETURN = com.AS_DataRequest(ProviderName, ParamsEnviarNet);
-                return RETURN;
+                return com.AS_DataRequest(ProviderName, ParamsEnviarNet);
 
             }
 
@@ -250,8 +245,7 @@ namespace KNmPasalBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 InicializaServer();
-                RETURN = com.AS_DataRequest(ProviderName, ParamsEnviarNet);
-                return RETURN;
+                return com.AS_DataRequest(ProviderName, ParamsEnviarNet);
 
             }
 
@@ -279,14 +273,10 @@ namespace KNmPasalBD
         {
 
 
-            object RETURN;
-
-
             try
             {
 
-                RETURN = com.AS_GetProviderNames();
-                return RETURN;
+                return com.AS_GetProviderNames();
 
             }
 
@@ -298,8 +288,7 @@ namespace KNmPasalBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 InicializaServer();
-                RETURN = com.AS_GetProviderNames();
-                return RETURN;
+                return com.AS_GetProviderNames();
 
             }
 
@@ -319,14 +308,12 @@ namespace KNmPasalBD
         public object AS_GetParams(string ProviderName, ref object OwnerData)
         {
 
-            object RETURN;
 
 
             try
             {
 
-                RETURN = com.AS_GetParams(ProviderName, ref OwnerData);
-                return RETURN;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
 
             }
 
@@ -338,8 +325,7 @@ namespace KNmPasalBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 InicializaServer();
-                RETURN = com.AS_GetParams(ProviderName, ref OwnerData);
-                return RETURN;
+                return com.AS_GetParams(ProviderName, ref OwnerData);
 
             }
 
@@ -361,14 +347,10 @@ namespace KNmPasalBD
         {
 
 
-            object RETURN;
-
-
             try
             {
 
-                RETURN = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return RETURN;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 
             }
 
@@ -380,8 +362,7 @@ namespace KNmPasalBD
             catch (System.ServiceModel.CommunicationException Ex)
             {
                 InicializaServer();
-                RETURN = com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
-                return RETURN;
+                return com.AS_RowRequest(ProviderName, Row, RequestType, ref OwnerData);
 
             }
 
@@ -560,9 +541,7 @@ namespace KNmPasalBD
             try
             {
 
-                DateTime dtRetorno;
-                dtRetorno = com.BuscarFechaServidor();
-                return dtRetorno;
+                return com.BuscarFechaServidor();
             }
 
             catch (System.ServiceModel.FaultException Ex)
@@ -660,11 +639,7 @@ namespace KNmPasalBD
             {
                 Object[] pRMT = ((object[])pDataIN);
 
-                int intResultado;
-
-                intResultado = com.GenerarRMT(pRMT);
-
-                return intResultado;
+                return com.GenerarRMT(pRMT);
 
             }
 
